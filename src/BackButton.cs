@@ -1,0 +1,15 @@
+using System;
+using UnityEngine;
+using TouchScript.Gestures;
+
+ class BackButton : MoveButton {
+
+    public BackButton() : base() { }
+
+    public static BackButton Instance { get; private set; }
+
+    public override void Initialize(Action<Location> goTolocation, IRatioFixer ratioFixer, IAdjuster adjuster) {
+        base.Initialize(goTolocation, ratioFixer, adjuster);
+        Instance = this;
+    }
+}

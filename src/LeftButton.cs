@@ -1,0 +1,12 @@
+using System;
+
+internal class LeftButton : MoveButton {
+
+    public LeftButton() : base() { }
+    public static LeftButton Instance { get; private set; }
+
+    public override void Initialize(Action<Location> goTolocation, IRatioFixer ratioFixer, IAdjuster adjuster) {
+        base.Initialize(goTolocation, ratioFixer, adjuster);
+        Instance = this;
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class MoviePlayer : MobileMoviePlayer {
+
+    private void Test() {
+
+    }
+}
