@@ -31,10 +31,10 @@ public class InteractableArea : MonoBehaviour
     EventHandler updateEvent = delegate {};
 
     /// <summary>
-    /// Nothing in this class calls this private initializer. Adding handlers to the delegate
-    /// parameters changes only the local copies, not the caller's delegates.
+    /// SceneBuilder calls this for every area under it; the area is switched off when the level
+    /// unloads and rescaled with the banner layout.
     /// </summary>
-    void Initialize(IRatioFixer ratioFixer, Action onLevelUnload, Action<Vector2> onAdjust, IAdjuster adjuster, ILogger logger)
+    public void Initialize(IRatioFixer ratioFixer, LevelLoader levelLoader, AdvertiesmentManager advertiesmentManager, IAdjuster adjuster, ILogger logger)
     {
         if (isInitialiazed)
         {
@@ -54,8 +54,8 @@ public class InteractableArea : MonoBehaviour
         thisImage = GetComponent<UIBasicSprite>();
 
         ratioFixer.Adjust(this2Dcollider, true, false, false, false);
-        onLevelUnload += OnLevelUnload;
-        onAdjust += Adjust;
+        levelLoader.onLevelUnloadEvent += OnLevelUnload;
+        advertiesmentManager.onAdjusting += Adjust;
         Subscriptions();
         isInitialiazed = true;
 

@@ -27,9 +27,9 @@ public class Lobby : MonoBehaviour
     [Range(100f, 600f)]
     public float shift = 300f;
     [SerializeField]
-    private float leftBorder = -2070f;
+    private float leftBorder = 2070f;
     [SerializeField]
-    private float rightBorder = 2070f;
+    private float rightBorder = -2070f;
 
     public event Action<int> cameraNumberPressed;
     public event Action backButtonPressed;

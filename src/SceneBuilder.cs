@@ -164,6 +164,16 @@ public class SceneBuilder : MonoBehaviour
             logger.PushMessage("Error in LocationsManager: " + e.Message, LoggerMessageType.Error);
         }
 
+        try {
+            LoadLevelState();
+            foreach (InteractableArea area in GetComponentsInChildren<InteractableArea>(true)) {
+                area.Initialize(iRatioFixer, levelLoader, advertiesmentManager, iAdjuster, iLogger);
+            }
+            logger.PushMessage("Level state and interactable areas have been initialized", LoggerMessageType.Normal);
+        } catch (Exception e) {
+            logger.PushMessage("Error in level state or interactable areas: " + e.Message, LoggerMessageType.Error);
+        }
+
         // The list is declared outside the try so the later subscription loops can reuse the same
         // three buttons.
         List<MoveButton> buttons = new List<MoveButton>();
@@ -243,6 +253,7 @@ public class SceneBuilder : MonoBehaviour
             };
             saveAndExit.onSaveAndExitPressed += () => {
                 PlayerPrefs.SetString("MainMenuLoadingMode", "WithoutFalling");
+                SaveLevelState();
             };
         } catch (Exception e) {
             logger.PushMessage("Error in OnLevel finishing subscriptions: " + e.Message, LoggerMessageType.Error);
@@ -329,6 +340,34 @@ public class SceneBuilder : MonoBehaviour
             logger.PushMessage("In OnCoinsPurchasingSuccess error", LoggerMessageType.Error);
             throw;
         }
+    }
+
+    /// <summary>
+    /// Keeps the changed objects' states (id:base64 pairs) and the inventory's item IDs under keys
+    /// that name the level. It runs before the level unloads, which switches the colliders off.
+    /// </summary>
+    void SaveLevelState() {
+        List<string> states = new List<string>();
+        foreach (KeyValuePair<string, byte[]> state in locationsManager.GetState()) {
+            states.Add(state.Key + ":" + Convert.ToBase64String(state.Value));
+        }
+        PlayerPrefs.SetString("LevelState" + locationsManager.LevelNumber, string.Join(";", states));
+        PlayerPrefs.SetString("LevelItems" + locationsManager.LevelNumber, string.Join(",", inventory.GetItemsInside()));
+    }
+
+    void LoadLevelState() {
+        Dictionary<string, byte[]> states = new Dictionary<string, byte[]>();
+        foreach (string state in PlayerPrefs.GetString("LevelState" + locationsManager.LevelNumber).Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries)) {
+            int separator = state.LastIndexOf(':');
+            states.Add(state.Substring(0, separator), Convert.FromBase64String(state.Substring(separator + 1)));
+        }
+        locationsManager.SetState(states);
+
+        List<Item> items = new List<Item>();
+        foreach (string id in PlayerPrefs.GetString("LevelItems" + locationsManager.LevelNumber).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)) {
+            items.Add(itemPresenter.items.Find(i => i.ID.ToString() == id));
+        }
+        inventory.LoadState(items.ToArray());
     }
 
     public bool IsAdsAllowed() {

@@ -1,0 +1,6 @@
+public interface IPurchaser
+{
+    void BuyProduct(string productId);
+
+    void BuyCoins(int count);
+}

@@ -1,0 +1,6 @@
+public enum LoggerMessageType
+{
+    Normal,
+    Warning,
+    Error
+}
