@@ -58,6 +58,7 @@ public class MoveButton : MonoBehaviour {
             fadeIn.PlayForward();
             thisCollider2D.enabled = false;
         }
+        isActive = !disableAfterStart;
 
         gesture = GetComponent<TapGesture>();
 

@@ -106,6 +106,8 @@ public class SaveAndExit : MonoBehaviour
             upMenu.ResetToBeginning();
             upMenu.PlayForward();
 
+            blockingCollider.enabled = false;
+
             activated = false;
         }
 

@@ -166,12 +166,18 @@ public class SceneBuilder : MonoBehaviour
 
         try {
             LoadLevelState();
+            logger.PushMessage("Level state has been loaded", LoggerMessageType.Normal);
+        } catch (Exception e) {
+            logger.PushMessage("Error in loading level state: " + e.Message, LoggerMessageType.Error);
+        }
+
+        try {
             foreach (InteractableArea area in GetComponentsInChildren<InteractableArea>(true)) {
                 area.Initialize(iRatioFixer, levelLoader, advertiesmentManager, iAdjuster, iLogger);
             }
-            logger.PushMessage("Level state and interactable areas have been initialized", LoggerMessageType.Normal);
+            logger.PushMessage("Interactable areas have been initialized", LoggerMessageType.Normal);
         } catch (Exception e) {
-            logger.PushMessage("Error in level state or interactable areas: " + e.Message, LoggerMessageType.Error);
+            logger.PushMessage("Error in interactable areas: " + e.Message, LoggerMessageType.Error);
         }
 
         // The list is declared outside the try so the later subscription loops can reuse the same

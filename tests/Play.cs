@@ -21,14 +21,18 @@ public static class Play
 
     /// <summary>
     /// A new run of the app with empty PlayerPrefs (set some with prefs), a store that has not
-    /// answered yet and answers unpaid, then the scene loaded and its first frame run.
+    /// answered yet, answers unpaid and, unless told, has no receipts, then the scene loaded and
+    /// its first frame run.
     /// </summary>
-    public static void Start(int scene, Action prefs = null)
+    public static void Start(int scene, Action prefs = null, bool keepReceipts = false)
     {
         PlayerPrefs.DeleteAll();
         prefs?.Invoke();
         UnityPurchasing.TestStorePays = false;
-        UnityPurchasing.ClearTransactionLog();
+        if (!keepReceipts)
+        {
+            UnityPurchasing.ClearTransactionLog();
+        }
         typeof(Purchaser).GetField("m_StoreController", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         SceneManager.LoadScene(scene);
         EngineLoop.Frame();
@@ -54,6 +58,35 @@ public static class Play
     public static void Wait(float seconds)
     {
         EngineLoop.Run(seconds);
+    }
+
+    /// <summary>In level 1: opens the code panel's close-up and taps the digits of the code.</summary>
+    public static void EnterCode(string code)
+    {
+        Tap("CodePanel");
+        Wait(1);
+        foreach (char digit in code)
+        {
+            Tap("Digit" + digit);
+        }
+    }
+
+    /// <summary>In level 1: solves the code, takes the key and closes the item presenter.</summary>
+    public static void TakeKey()
+    {
+        EnterCode(LevelScene.Code);
+        Wait(1);
+        Assert.True(Tap("KeyObject"));
+        EngineLoop.Click(Vector2.zero);
+        Wait(1);
+    }
+
+    /// <summary>Raises the spares and selects the item in the first one.</summary>
+    public static void SelectKey()
+    {
+        Tap("InventoryButton");
+        Wait(1);
+        Assert.True(Tap("Spare1"));
     }
 
     /// <summary>What the game prints while the action runs.</summary>
