@@ -337,21 +337,16 @@ namespace UnityEngine
         }
     }
 
-    public class YieldInstruction { }
+    public sealed class Coroutine { }
 
-    public sealed class Coroutine : YieldInstruction { }
-
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float Seconds;
 
         public WaitForSeconds(float seconds) { Seconds = seconds; }
     }
 
-    public class AsyncOperation : YieldInstruction
-    {
-        public bool isDone { get; internal set; }
-    }
+    public class AsyncOperation { }
 
     /// <summary>
     /// What the engine's deserializer does for a scene: fills serializable fields that hold

@@ -29,7 +29,7 @@ namespace UnityEngine
             Time.frameCount++;
             List<Action> due = later;
             later = new List<Action>();
-            due.ForEach(a => Guard(a, "store"));
+            due.ForEach(a => Guard(a, "deferred call"));
             foreach (MonoBehaviour b in Running())
             {
                 if (!b.Started && Runs(b))
@@ -204,8 +204,6 @@ namespace UnityEngine.SceneManagement
     {
         public string name { get; internal set; }
 
-        public int buildIndex { get; internal set; }
-
         public GameObject[] GetRootGameObjects() { return GameObject.Roots.ToArray(); }
     }
 
@@ -253,7 +251,7 @@ namespace UnityEngine.SceneManagement
             {
                 Object.DestroyImmediate(root);
             }
-            active = new Scene { name = scenes[index].name, buildIndex = index };
+            active = new Scene { name = scenes[index].name };
             scenes[index].build();
         }
     }
