@@ -125,7 +125,7 @@ namespace UnityEngine
 
         private static MonoBehaviour[] Running()
         {
-            return GameObject.Roots.ToArray().SelectMany(r => r.GetComponentsInChildren<MonoBehaviour>()).ToArray();
+            return GameObject.AllActive().SelectMany(go => go.GetComponents<MonoBehaviour>()).ToArray();
         }
 
         /// <summary>Calls the most derived method of that name, as the engine's messages do.</summary>
