@@ -3,16 +3,17 @@ using UnityEngine;
 using static SceneKit;
 
 /// <summary>
-/// Build index 1, level 1: a cell, a corridor to its right with the locked door, and a close-up of
-/// the code panel (back to the cell) whose code reveals the key. Everything is under SceneBuilder.
+/// Build indexes 1 to 3, levels 1 to 3, share one layout: a cell, a corridor to its right with the
+/// locked door, and a close-up of the code panel (back to the cell) whose code reveals the key.
+/// Everything is under SceneBuilder.
 /// </summary>
 public static class LevelScene
 {
     public const string Code = "4213";
 
-    public static void Build()
+    public static void Build(uint level)
     {
-        GameObject camera = Camera();
+        Camera();
         GameObject root = Node("Level");
         SceneBuilder builder = Add<SceneBuilder>(root);
         UIAtlas atlas = Atlas(root);
@@ -22,7 +23,7 @@ public static class LevelScene
         Add<UIPanel>(screen);
         GameObject locationsObject = Node("Locations", screen);
         locationsObject.tag = "LocationsManager";
-        LocationsManager locations = Add<LocationsManager>(locationsObject).Set("levelNumber", 1u);
+        LocationsManager locations = Add<LocationsManager>(locationsObject).Set("levelNumber", level);
         Location cell = Room("Cell", locationsObject);
         Location corridor = Room("Corridor", locationsObject);
         Location closeUp = Room("CodePanelView", locationsObject);
@@ -69,7 +70,7 @@ public static class LevelScene
         LevelLoader loader = Loader(root);
 
         builder
-            .Set("advertiesmentManager", Ads(root, camera))
+            .Set("advertiesmentManager", Ads(root))
             .Set("locationsManager", locations)
             .Set("soundsManager", Sounds(root))
             .Set("logger", Logger(root))
@@ -99,6 +100,7 @@ public static class LevelScene
         key.actionsWithoutItem.AddListener(() => inventory.PickUpItem(keyItem));
         key.actionsWithoutItem.AddListener(key.FadeIn);
         key.actionsWithoutItem.AddListener(key.DisableCollider);
+        key.actionsWithoutItem.AddListener(codePanel.DisableCollider);
         door.actionsWithItem.AddListener(inventory.UseAndDestroyItem);
         door.actionsWithItem.AddListener(door.FadeIn);
         door.actionsWithItem.AddListener(locations.CompleteLevel);
@@ -127,7 +129,10 @@ public static class LevelScene
         return button;
     }
 
-    /// <summary>Spares sit below the screen and rise by the first tween, fall by the second.</summary>
+    /// <summary>
+    /// Spares sit below the screen and rise by the first tween, fall by the second. Up, they are at
+    /// the origin, so the slots' local places are the hint pointer's frame.
+    /// </summary>
     private static Inventory Inventory(GameObject root)
     {
         GameObject go = Node("Inventory", root);
@@ -145,7 +150,7 @@ public static class LevelScene
         Box(mainSlot);
         Taps(mainSlot, 2);
 
-        Vector3 down = new Vector3(0, -700, 0), up = new Vector3(0, -300, 0);
+        Vector3 down = new Vector3(0, -400, 0), up = Vector3.zero;
         GameObject spares = Node("Spares", go, down.x, down.y);
         Move(spares, down, up);
         Move(spares, up, down);
@@ -153,7 +158,7 @@ public static class LevelScene
         var slots = new InventorySlot[4];
         for (int i = 0; i < slots.Length; i++)
         {
-            GameObject slot = Node("Spare" + (i + 1), spares, 200 * i - 300, 0);
+            GameObject slot = Node("Spare" + (i + 1), spares, 200 * i - 300, -300);
             Sprite(slot, "Button");
             Box(slot).enabled = false;
             Taps(slot, 2);

@@ -10,7 +10,7 @@ public static class MainMenuScene
 {
     public static void Build()
     {
-        GameObject camera = Camera();
+        Camera();
         GameObject root = Node("MainMenu");
         MainMenuBuilder builder = Add<MainMenuBuilder>(root);
         Atlas(root);
@@ -28,7 +28,7 @@ public static class MainMenuScene
         logoPanel.alpha = 0;
 
         builder
-            .Set("advertiesmentManager", Ads(root, camera))
+            .Set("advertiesmentManager", Ads(root))
             .Set("levelLoader", Loader(root))
             .Set("lobby", Lobby(root))
             .Set("purchaser", Add<Purchaser>(Node("Purchaser", root)))
@@ -49,10 +49,7 @@ public static class MainMenuScene
             .Set("raisingPartTween", Move(Node("RaisingPart", intro), new Vector3(0, -1080, 0), Vector3.zero, 1.5f))
             .Set("fallingPartTween", Move(Node("FallingPart", intro), new Vector3(0, 1080, 0), Vector3.zero, 1.5f))
             .Set("logoWidget", logoPanel)
-            .Set("logoTweenAlpha", Fade(logo, 1, 0, 2f))
-            .Set("goToGameButton", Button("GoToGame", startMenu, 0, 150))
-            .Set("closeButton", Button("Close", exitMenu, 0, -150))
-            .Set("bannerRoot", Node("BannerRoot", root, 0, -500));
+            .Set("logoTweenAlpha", Fade(logo, 1, 0, 2f));
     }
 
     /// <summary>
@@ -68,8 +65,6 @@ public static class MainMenuScene
 
         GameObject scroll = Node("ScrollPanel", go);
         Add<UIPanel>(scroll);
-        SpringPanel spring = Add<SpringPanel>(scroll);
-        spring.enabled = false;
         EventDelegate.Callback[] loads = { lobby.LoadCamera1, lobby.LoadCamera2, lobby.LoadCamera3 };
         var doors = List<GameObject>();
         for (int i = 0; i < loads.Length; i++)
@@ -86,11 +81,8 @@ public static class MainMenuScene
 
         return lobby
             .Set("doors", doors)
-            .Set("cameraPositions", doors.ConvertAll(d => d.transform))
             .Set("scrollPanel", scroll.GetComponent<UIPanel>())
-            .Set("dragableObject", spring)
             .Set("backButton", Button("LobbyBack", go, -850, 450).gameObject)
-            .Set("movement", Move(scroll, Vector3.zero, Vector3.zero))
             .Set("rightButton", Button("LobbyRight", go, 850, 0))
             .Set("leftButton", Button("LobbyLeft", go, -850, 0));
     }

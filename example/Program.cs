@@ -13,7 +13,11 @@ public static class Program
     public static void Register()
     {
         SceneManager.Register(0, "MainMenu", MainMenuScene.Build);
-        SceneManager.Register(1, "Level1", LevelScene.Build);
+        for (uint level = 1; level <= 3; level++)
+        {
+            uint number = level;
+            SceneManager.Register((int)level, "Level" + level, () => LevelScene.Build(number));
+        }
     }
 
     public static void Main()

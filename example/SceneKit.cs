@@ -25,12 +25,11 @@ public static class SceneKit
         return go.AddComponent<T>();
     }
 
-    public static GameObject Camera()
+    public static void Camera()
     {
         GameObject go = Node("Main Camera");
         go.tag = "MainCamera";
         Add<Camera>(go);
-        return go;
     }
 
     public static UIAtlas Atlas(GameObject parent)
@@ -171,11 +170,9 @@ public static class SceneKit
         return loader;
     }
 
-    public static AdvertiesmentManager Ads(GameObject parent, GameObject camera)
+    public static AdvertiesmentManager Ads(GameObject parent)
     {
-        return Add<AdvertiesmentManager>(Node("Ads", parent))
-            .Set("newRect", new Rect(0, 0.1f, 1, 0.9f))
-            .Set("bannerCamera", camera.GetComponent<Camera>());
+        return Add<AdvertiesmentManager>(Node("Ads", parent)).Set("newRect", new Rect(0, 0.1f, 1, 0.9f));
     }
 
     public static List<T> List<T>(params T[] items)

@@ -390,7 +390,9 @@ public class AdvertiesmentManager : MonoBehaviour, IBannerAdListener, IInterstit
     {
         if (isAdjusted)
         {
+            onAdjusting(new Vector2(1f / CameraWHMultipliers.x, 1f / CameraWHMultipliers.y));
             isAdjusted = false;
+            AdjustCamera(new Rect(0, 0, 1f, 1f));
             logger.PushMessage("Banner removing", LoggerMessageType.Normal);
         }
     }

@@ -1,5 +1,9 @@
 using UnityEngine;
 
+/// <summary>
+/// A field of checkers: its colliders, hidden ones included, and their places follow the banner
+/// layout's scale.
+/// </summary>
 public class CheckersField : MonoBehaviour
 {
     public void Adjust(Vector2 size)

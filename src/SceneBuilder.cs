@@ -116,8 +116,8 @@ public class SceneBuilder : MonoBehaviour
                 iRatioFixer, iAdjuster, iPurchaser, iLogger,
                 GameGlobalSettings.CoinsCurrentValue, GameGlobalSettings.CoinsPacks
             );
-            // coinsCountChanges is a static event, so the shop stays subscribed across scene loads
-            // unless it unsubscribes itself.
+            // coinsCountChanges is a static event, so the shop unsubscribes itself when the level
+            // unloads.
             GameGlobalSettings.coinsCountChanges += shop.CoinsCountHandler;    
             logger.PushMessage("Shop has been initialized", LoggerMessageType.Normal);
         } catch (Exception e) {
@@ -256,6 +256,8 @@ public class SceneBuilder : MonoBehaviour
             // runs last wins.
             locationsManager.levelCompleted += (arg) => {
                 PlayerPrefs.SetString("MainMenuLoadingMode", "TunnelAtStart");
+                PlayerPrefs.DeleteKey("LevelState" + locationsManager.LevelNumber);
+                PlayerPrefs.DeleteKey("LevelItems" + locationsManager.LevelNumber);
             };
             saveAndExit.onSaveAndExitPressed += () => {
                 PlayerPrefs.SetString("MainMenuLoadingMode", "WithoutFalling");

@@ -50,8 +50,6 @@ public class Shop : MonoBehaviour
     #endregion
 
     #region properties
-    public static Shop Instance { get; private set; }
-
     public List<GameObject> ShopWindows
     {
         get { return shopWindows; }
@@ -90,6 +88,11 @@ public class Shop : MonoBehaviour
         this.coins = coins;
         coinsLabel.text = coins.ToString();
         shopPanel.SetActive(false);
+        foreach (UIButton b in Buttons)
+        {
+            ratioFixer.Adjust(b.GetComponent<UIWidget>());
+            ratioFixer.Adjust(b.GetComponent<Collider2D>(), true, false, false, false);
+        }
 
         shopButton.onClick.Add(new EventDelegate(() => { OpenShop(shopWindows[0]); openShop(); }));
         plusButton.onClick.Add(new EventDelegate(() => { OpenShop(shopWindows[2]); plusClicked(); }));
@@ -102,7 +105,6 @@ public class Shop : MonoBehaviour
             offerButtons[i].onClick.Add(new EventDelegate(() => { offerClicked(); coinsPurchasingAttempt(pack); }));
         }
 
-        Instance = this;
         isInitialiazed = true;
     }
 
@@ -126,6 +128,7 @@ public class Shop : MonoBehaviour
 
     public void OnLevelCompletedHandler()
     {
+        GameGlobalSettings.coinsCountChanges -= CoinsCountHandler;
         foreach (UIButton b in Buttons)
         {
             b.GetComponent<Collider2D>().enabled = false;

@@ -33,8 +33,6 @@ public class SoundsManager : MonoBehaviour
     private bool isBackgroundLaunched;
     #endregion
 
-    public static SoundsManager Instance { get; private set; }
-
     /// <summary>
     /// On by default. Switching off stops the music; switching on resumes it once it was launched.
     /// </summary>
@@ -59,7 +57,6 @@ public class SoundsManager : MonoBehaviour
     {
         musicSource.clip = backgroundMusic;
         musicSource.loop = true;
-        Instance = this;
     }
 
     public void BackGoundLaunch()
@@ -71,17 +68,35 @@ public class SoundsManager : MonoBehaviour
         }
     }
 
-    public void ButtonPressed() { Play(buttonClip); }
+    public void ButtonPressed()
+    {
+        Play(buttonClip);
+    }
 
-    public void Walk() { Play(walkClip); }
+    public void Walk()
+    {
+        Play(walkClip);
+    }
 
-    public void PickupItem() { Play(pickupClip); }
+    public void PickupItem()
+    {
+        Play(pickupClip);
+    }
 
-    public void SelectItem() { Play(selectClip); }
+    public void SelectItem()
+    {
+        Play(selectClip);
+    }
 
-    public void HintActivated() { Play(hintClip); }
+    public void HintActivated()
+    {
+        Play(hintClip);
+    }
 
-    public void CoinPurchasingSuccess() { Play(purchaseClip); }
+    public void CoinPurchasingSuccess()
+    {
+        Play(purchaseClip);
+    }
 
     private void Play(AudioClip clip)
     {

@@ -1,6 +1,7 @@
 // Stand-in for the Appodeal ads SDK (AppodealAds.Unity.Api, .Common). There is no ad network
-// here: no ad is ever loaded unless a test's own call marks one loaded (MarkLoadedForTest);
-// showing a loaded interstitial or banner then calls the registered listener back.
+// here: no ad is ever loaded unless a test's own call marks one loaded (MarkLoadedForTest), which
+// calls the registered banner listener back for a banner; showing a loaded interstitial or banner
+// then calls the registered listener back.
 using System;
 
 namespace AppodealAds.Unity.Common
@@ -42,6 +43,10 @@ namespace AppodealAds.Unity.Api
         public static void MarkLoadedForTest(int adTypes)
         {
             loaded |= adTypes;
+            if ((adTypes & (BANNER | BANNER_VIEW)) != 0)
+            {
+                bannerListener?.onBannerLoaded(false);
+            }
         }
 
         public static void initialize(string appKey, int adTypes)

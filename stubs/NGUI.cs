@@ -8,7 +8,7 @@ using UnityEngine;
 
 public class UIWidget : MonoBehaviour
 {
-    public enum AspectRatioSource { Free, BasedOnWidth, BasedOnHeight }
+    public enum AspectRatioSource { BasedOnWidth = 1 }
 
     public int width = 100;
     public int height = 100;

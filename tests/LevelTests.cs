@@ -35,8 +35,12 @@ public class LevelTests
     [Fact]
     public void LevelStartsWithEveryPartReady()
     {
-        Coins(250);
+        Play.Start(0, () => PlayerPrefs.SetInt("CoinsCurrentValue", 250));
+        SceneManager.LoadScene(1);
+        Camera.main.pixelWidth = 1440;
+        EngineLoop.Frame();
         Play.Wait(1);
+        Assert.Equal((75, 75f), (C<UIWidget>("ShopButton").width, C<BoxCollider2D>("Offer100").size.x));
         Assert.True(G("Cell").activeSelf);
         Assert.False(G("Corridor").activeSelf);
         Assert.False(G("CodePanelView").activeSelf);
@@ -53,6 +57,7 @@ public class LevelTests
     public void PlayerPathCompletesTheLevelAndUnlocksTheNextDoor()
     {
         Play.Start(1);
+        UILabel coins = C<UILabel>("Coins");
         Finish();
         Assert.Equal(1, PlayerPrefs.GetInt("LastCompletedLevel"));
         Assert.Equal("TunnelAtStart", Pref("MainMenuLoadingMode"));
@@ -60,6 +65,11 @@ public class LevelTests
         Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         Assert.True(Play.Get<Collider2D>("Door2").enabled);
         Assert.False(Play.Get<Collider2D>("Door3").enabled);
+        GameGlobalSettings.CoinsCurrentValue = 7;
+        Assert.Equal("0", coins.text);
+        Play.Tap("Door2");
+        Play.Wait(6);
+        Assert.Equal(2u, C<LocationsManager>("Locations").LevelNumber);
     }
 
     [Fact]
@@ -90,6 +100,7 @@ public class LevelTests
         Assert.True(C<TapGesture>("CodePanel").enabled);
         Assert.False(G("Corridor").activeSelf);
         Assert.True(On("Right"));
+        Assert.Equal(0, C<UIWidget>("CodePanel").depth);
     }
 
     [Fact]
@@ -163,7 +174,11 @@ public class LevelTests
     {
         Play.Start(1);
         Play.EnterCode("4213");
+        Assert.Equal("4213", C<UILabel>("CodeLabel").text);
+        Assert.True(On("KeyObject") && On("CodePanel"));
+        Assert.False(On("Digit1"));
         Play.Wait(1);
+        Assert.Equal(1, A("KeyObject"));
         Assert.Contains("Sound: PickUp", Play.Printed(() => Play.Tap("KeyObject")));
         Play.Wait(0.6f);
         Assert.Equal(1, A("ItemPresenter"));
@@ -174,7 +189,7 @@ public class LevelTests
         Play.Tap("InventoryButton");
         Assert.False(On("Spare1") || On("MainSlot"));
         Play.Wait(0.6f);
-        Assert.Equal(-300, G("Spares").transform.localPosition.y);
+        Assert.Equal(0, G("Spares").transform.localPosition.y);
         Assert.True(On("Spare1") && On("Spare4"));
         Assert.Contains("Sound: Select", Play.Printed(() => Play.Tap("Spare1")));
         Assert.Equal("Key", S("MainSlot"));
@@ -193,7 +208,7 @@ public class LevelTests
         Play.Wait(1);
         Play.Tap("InventoryButton");
         Play.Wait(1);
-        Assert.Equal(-700, G("Spares").transform.localPosition.y);
+        Assert.Equal(-400, G("Spares").transform.localPosition.y);
         Assert.True(On("MainSlot") && !On("Spare1"));
         Play.Tap("InventoryButton");
         Play.Wait(1);
@@ -207,7 +222,7 @@ public class LevelTests
         Assert.True(Inv.IsSparesUp);
         Play.Wait(2);
         Assert.False(Inv.IsSparesUp);
-        Assert.Equal(-700, G("Spares").transform.localPosition.y);
+        Assert.Equal(-400, G("Spares").transform.localPosition.y);
     }
 
     [Fact]
@@ -220,7 +235,7 @@ public class LevelTests
         Play.Wait(1);
         Assert.Equal(0, A("ItemPresenter"));
         Assert.True(Inv.Contains(Key));
-        Assert.Equal(new Vector3(-300, 0, 0), Inv.ItemSlotPosition(Key));
+        Assert.Equal(new Vector3(-300, -300, 0), Inv.ItemSlotPosition(Key));
         Assert.Equal(new Vector3(700, -450, 0), Inv.MainslotPosition());
         Play.SelectKey();
         Inv.UseAndDestroyItem();
@@ -243,18 +258,6 @@ public class LevelTests
         Assert.True(sprite.alpha > 0);
         Play.Wait(0.2f);
         Assert.Equal(0, sprite.alpha);
-    }
-
-    [Fact]
-    public void RightCodeRevealsTheKey()
-    {
-        Play.Start(1);
-        Play.EnterCode("4213");
-        Assert.Equal("4213", C<UILabel>("CodeLabel").text);
-        Assert.True(On("KeyObject"));
-        Assert.False(On("Digit1"));
-        Play.Wait(0.6f);
-        Assert.Equal(1, A("KeyObject"));
     }
 
     [Fact]
@@ -321,8 +324,8 @@ public class LevelTests
         Assert.Equal(1, A("PointerCircle"));
         Assert.Equal(new Vector3(700, -450, 0), G("PointerCircle").transform.localPosition);
         Play.Tap("InventoryButton");
-        Assert.Equal(new Vector3(-300, 0, 0), G("PointerCircle").transform.localPosition);
         Play.Wait(1);
+        Assert.Equal(G("Spare1").transform.position, G("PointerCircle").transform.position);
         Play.Tap("Spare1");
         Assert.Equal(1, A("OpenDoorStep"));
         Assert.Equal(0, A("PointerCircle"));
@@ -405,18 +408,26 @@ public class LevelTests
         Assert.Equal("1", Pref("LevelItems1"));
         Assert.Contains("io-Digit1:", Pref("LevelState1"));
         Assert.False(On("InventoryButton") || On("MainSlot") || On("Spare1") || On("Pause") || On("ShopButton") || On("Back") || On("KeyObject"));
-        int frames = 0;
-        string printed = Play.Printed(() => { while (SceneManager.GetActiveScene().name != "MainMenu" && frames++ < 500) EngineLoop.Frame(); });
-        Assert.InRange(frames, 300, 450);
-        Assert.EndsWith("Sound: BackgroundMusic (looping)", printed.Trim());
+        Play.Wait(1.9f);
+        Assert.Equal(0, Play.Get<UIPanel>("Loader").alpha);
+        Play.Wait(0.7f);
+        Assert.Equal(1, Play.Get<UIPanel>("Loader").alpha);
+        Assert.Contains("Sound: BackgroundMusic (looping)", Play.Printed(() => Play.Wait(4.5f)));
+        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         Assert.NotNull(Play.Find("StartMenu"));
+        Assert.Equal(0, Play.Get<UIPanel>("Logo").alpha);
         Play.Tap("Play");
         Play.Wait(1);
         Play.Tap("Door1");
         Play.Wait(6);
         Assert.Equal("Key", S("Spare1"));
-        Assert.False(On("KeyObject") || On("Digit1"));
+        Assert.False(On("KeyObject") || On("Digit1") || On("CodePanel"));
         Assert.Equal(0, A("KeyObject"));
+        Play.Tap("Right");
+        Play.Wait(1);
+        Play.SelectKey();
+        Play.Tap("Door");
+        Assert.Equal("", Pref("LevelState1") + Pref("LevelItems1"));
     }
 
     [Fact]

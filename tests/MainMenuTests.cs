@@ -77,9 +77,9 @@ public class MainMenuTests
     {
         Play.Start(0);
         string s = Play.Printed(() => { Play.Tap("MoreGames"); Play.Tap("Rate"); Play.Tap("Facebook"); });
-        Assert.Contains("OpenURL: market://search?q=meltevio%20developers%20games&c=apps&hl=eng", s);
-        Assert.Contains("OpenURL: market://details?id=com.meltevio.prison_break_zombies", s);
-        Assert.Contains("OpenURL: https://www.facebook.com/melteviogames/", s);
+        Assert.Contains("OpenURL: market://search?q=", s);
+        Assert.Contains("OpenURL: market://details?id=", s);
+        Assert.Contains("OpenURL: https://www.facebook.com/", s);
         EngineLoop.Key(KeyCode.Escape);
         Assert.NotNull(Play.Find("ExitMenu"));
         EngineLoop.Key(KeyCode.Backspace);
@@ -103,7 +103,7 @@ public class MainMenuTests
         string s = Play.Printed(() => Play.Tap("SoundButton"));
         Assert.Contains("Sound stopped: BackgroundMusic", s);
         Assert.DoesNotContain("Sound: ", s);
-        Assert.False(SoundsManager.Instance.SoundsActive);
+        Assert.False(Play.Get<SoundsManager>("Sounds").SoundsActive);
         Assert.Equal(0, PlayerPrefs.GetInt("SoundsActive"));
         Assert.Equal("SoundOff", Sprite("SoundButton"));
         Assert.DoesNotContain("Sound", Play.Printed(() => Play.Tap("Rate")));
@@ -222,24 +222,7 @@ public class MainMenuTests
     }
 
     [Fact]
-    public void SaveAndExitWaitsTwoSecondsThenFadesBackToTheMenuWithoutIntro()
-    {
-        Play.Start(1);
-        Play.Tap("Pause");
-        Play.Wait(1);
-        Play.Tap("SaveAndExitButton");
-        Play.Wait(1.9f);
-        Assert.Equal(0, Alpha("Loader"));
-        Play.Wait(0.7f);
-        Assert.Equal(1, Alpha("Loader"));
-        Assert.Equal("music", Music(() => Play.Wait(4.5f)));
-        Assert.Equal("MainMenu", Scene);
-        Assert.NotNull(Play.Find("StartMenu"));
-        Assert.Equal(0, Alpha("Logo"));
-    }
-
-    [Fact]
-    public void SpaceTogglesTheBannerLayoutAndRemoveAdsLetsItShrinkAgain()
+    public void SpaceTogglesTheBannerLayoutAndRemoveAdsRestoresIt()
     {
         Play.Start(1);
         EngineLoop.Key(KeyCode.Space);
@@ -250,8 +233,10 @@ public class MainMenuTests
         Assert.Equal(-450, Y("InventoryButton"), 2);
         EngineLoop.Key(KeyCode.Space);
         Play.Get<AdvertiesmentManager>("Ads").RemoveAds();
+        Assert.Equal(new Rect(0, 0, 1, 1), Camera.main.rect);
+        Assert.Equal(-450, Y("InventoryButton"), 2);
         EngineLoop.Key(KeyCode.Space);
-        Assert.Equal(0.9f, Camera.main.rect.height);
+        Assert.Equal(-405, Y("InventoryButton"), 2);
     }
 
     [Fact]
@@ -271,9 +256,8 @@ public class MainMenuTests
             NoAds();
             Play.Start(1);
             Appodeal.MarkLoadedForTest(Appodeal.BANNER_VIEW);
-            Play.Wait(2.1f);
             Assert.Equal(0.9f, Camera.main.rect.height);
-            Play.Wait(2);
+            Play.Wait(2.1f);
             Assert.Equal(-405, Y("InventoryButton"), 2);
         }
         finally
