@@ -256,8 +256,8 @@ public class SceneBuilder : MonoBehaviour
             // runs last wins.
             locationsManager.levelCompleted += (arg) => {
                 PlayerPrefs.SetString("MainMenuLoadingMode", "TunnelAtStart");
-                PlayerPrefs.DeleteKey("LevelState" + locationsManager.LevelNumber);
-                PlayerPrefs.DeleteKey("LevelItems" + locationsManager.LevelNumber);
+                PlayerPrefs.DeleteKey(LevelStateKey);
+                PlayerPrefs.DeleteKey(LevelItemsKey);
             };
             saveAndExit.onSaveAndExitPressed += () => {
                 PlayerPrefs.SetString("MainMenuLoadingMode", "WithoutFalling");
@@ -351,6 +351,17 @@ public class SceneBuilder : MonoBehaviour
     }
 
     /// <summary>
+    /// The PlayerPrefs keys of this level's saved object states and inventory.
+    /// </summary>
+    string LevelStateKey {
+        get { return "LevelState" + locationsManager.LevelNumber; }
+    }
+
+    string LevelItemsKey {
+        get { return "LevelItems" + locationsManager.LevelNumber; }
+    }
+
+    /// <summary>
     /// Keeps the changed objects' states (id:base64 pairs) and the inventory's item IDs under keys
     /// that name the level. It runs before the level unloads, which switches the colliders off.
     /// </summary>
@@ -359,20 +370,20 @@ public class SceneBuilder : MonoBehaviour
         foreach (KeyValuePair<string, byte[]> state in locationsManager.GetState()) {
             states.Add(state.Key + ":" + Convert.ToBase64String(state.Value));
         }
-        PlayerPrefs.SetString("LevelState" + locationsManager.LevelNumber, string.Join(";", states));
-        PlayerPrefs.SetString("LevelItems" + locationsManager.LevelNumber, string.Join(",", inventory.GetItemsInside()));
+        PlayerPrefs.SetString(LevelStateKey, string.Join(";", states));
+        PlayerPrefs.SetString(LevelItemsKey, string.Join(",", inventory.GetItemsInside()));
     }
 
     void LoadLevelState() {
         Dictionary<string, byte[]> states = new Dictionary<string, byte[]>();
-        foreach (string state in PlayerPrefs.GetString("LevelState" + locationsManager.LevelNumber).Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries)) {
+        foreach (string state in PlayerPrefs.GetString(LevelStateKey).Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries)) {
             int separator = state.LastIndexOf(':');
             states.Add(state.Substring(0, separator), Convert.FromBase64String(state.Substring(separator + 1)));
         }
         locationsManager.SetState(states);
 
         List<Item> items = new List<Item>();
-        foreach (string id in PlayerPrefs.GetString("LevelItems" + locationsManager.LevelNumber).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)) {
+        foreach (string id in PlayerPrefs.GetString(LevelItemsKey).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)) {
             items.Add(itemPresenter.items.Find(i => i.ID.ToString() == id));
         }
         inventory.LoadState(items.ToArray());
