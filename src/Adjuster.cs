@@ -10,8 +10,7 @@ public class Adjuster : IAdjuster
         if (collider is BoxCollider2D)
         {
             var bc = (BoxCollider2D)collider;
-            // Only the width scales; height is kept.
-            bc.size = new Vector2(newSize.x * bc.size.x, bc.size.y);
+            bc.size = new Vector2(newSize.x * bc.size.x, newSize.y * bc.size.y);
         }
         else if (collider is PolygonCollider2D)
         {
@@ -38,7 +37,7 @@ public class Adjuster : IAdjuster
         transform.position = new Vector3(transform.position.x * newSize.x, transform.position.y * newSize.y, transform.position.z);
     }
 
-    public void Adjust(Vector3 value, Vector2 newSize)
+    public void Adjust(ref Vector3 value, Vector2 newSize)
     {
         value = new Vector3(value.x * newSize.x, value.y * newSize.y, value.z);
     }

@@ -335,14 +335,14 @@ public class AdvertiesmentManager : MonoBehaviour, IBannerAdListener, IInterstit
     }
 
     /// <summary>
-    /// Polygon points and the offset scale on both axes; box size scales on x only.
+    /// Box size, polygon points and the offset scale on both axes.
     /// </summary>
     public void Adjust(Collider2D collider, Vector2 newSize)
     {
         if (collider is BoxCollider2D)
         {
             var bc = (BoxCollider2D)collider;
-            bc.size = new Vector2(newSize.x * bc.size.x, bc.size.y);
+            bc.size = new Vector2(newSize.x * bc.size.x, newSize.y * bc.size.y);
         }
         else if (collider is PolygonCollider2D)
         {
@@ -370,7 +370,7 @@ public class AdvertiesmentManager : MonoBehaviour, IBannerAdListener, IInterstit
         transform.position = new Vector3(transform.position.x * newSize.x, transform.position.y * newSize.y, transform.position.z);
     }
 
-    public void Adjust(Vector3 value, Vector2 newSize)
+    public void Adjust(ref Vector3 value, Vector2 newSize)
     {
         value = new Vector3(value.x * newSize.x, value.y * newSize.y, value.z);
     }

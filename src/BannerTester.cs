@@ -16,7 +16,7 @@ public class BannerTester : MonoBehaviour
     {
         while(true)
         {
-           
+            yield return null;
         }
     }
 

@@ -68,15 +68,15 @@ public class Hint : MonoBehaviour
     }
 
     /// <summary>
-    /// Replaces the step shown for that step's location. It is only redrawn right away while the
-    /// hint is active. Otherwise it shows on the next activation.
+    /// Replaces the step shown for that step's location. While the hint is active the current
+    /// location is redrawn, so the new step shows once the player is in its location.
     /// </summary>
     public void SetStep(HintStep step)
     {
         currentSteps[step.Location] = step;
         if (isActive)
         {
-            this.OnLocationChangeHandler(step.Location);
+            this.OnLocationChangeHandler(locationsManager.CurrentLocation);
         }
     }
 

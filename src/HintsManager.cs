@@ -108,9 +108,12 @@ public class HintsManager : MonoBehaviour
 
     public void LaunchHint()
     {
-        // Takes the first unused hint in list order. If every hint is used, Find returns null and
-        // the next line throws.
+        // Takes the first unused hint in list order. If every hint is used, nothing is launched.
         Hint hint = hints.Find(h => h.IsUsed == false);
+        if (hint == null)
+        {
+            return;
+        }
         hint.SetActiveHint(true);
         isActive = true;
         // This is added on every launch, so one hint launched several times gets the handler

@@ -9,7 +9,7 @@ public interface IAdjuster
 
     void Adjust(Transform transform, Vector2 newSize);
 
-    void Adjust(Vector3 value, Vector2 newSize);
+    void Adjust(ref Vector3 value, Vector2 newSize);
 
     void Adjust(UIWidget widget, Vector2 newSize);
 }

@@ -78,6 +78,8 @@ public class ItemPresenter : MonoBehaviour
         FadeOut();
         itemSprite.atlas = atlas;
         itemSprite.spriteName = spriteName;
+        itemSprite.width = (int)size.x;
+        itemSprite.height = (int)size.y;
         // Each ShowItem adds the close handler again; one click removes one copy, so showing twice
         // before a click leaves a copy attached.
         updateEvent += ClosePresenterHandler;

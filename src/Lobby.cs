@@ -88,7 +88,7 @@ public class Lobby : MonoBehaviour
 
     public void SetActiveDoors(int lastCompletedLevel)
     {
-        for (uint i = 0; i <= lastCompletedLevel; i++)
+        for (uint i = 0; i <= lastCompletedLevel && i < doors.Count; i++)
         {
             doors[(int)i].GetComponent<BoxCollider2D>().enabled = true;
         }
@@ -98,11 +98,13 @@ public class Lobby : MonoBehaviour
     {
         foreach (GameObject d in doors)
         {
-            // Every door collider is disabled regardless of value, then the unlocked ones are
-            // re-enabled.
+            // Every door collider is disabled, then with value the unlocked ones are re-enabled.
             d.GetComponent<Collider2D>().enabled = false;
         }
-        SetActiveDoors(lastCompletedLevel);
+        if (value)
+        {
+            SetActiveDoors(lastCompletedLevel);
+        }
     }
 
     public void SetActive(bool value)

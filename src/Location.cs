@@ -55,18 +55,13 @@ public class Location : MonoBehaviour
                 p.enabled = true;
             }
         }));
-        // The object is deactivated inside the loop, so it happens only when the room has at least
-        // one TapGesture child; a room without one stays active after fading.
         fadeIn.onFinished.Add(new EventDelegate(() =>
         {
             // Depths are lowered by the gap when leaving and raised back here once the fade ends,
             // keeping the outgoing room drawn beneath the incoming one meanwhile. They are raised
             // while the room is still active, so its widgets are found.
             GapDepths(fadeInDepthGap);
-            foreach (var p in this.GetComponentsInChildren<TouchScript.Gestures.TapGesture>())
-            {
-                this.gameObject.SetActive(false);
-            }
+            this.gameObject.SetActive(false);
         }));
     }
 

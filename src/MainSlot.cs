@@ -9,7 +9,7 @@ using UnityEngine;
 public class MainSlot : InventorySlot
 {
     private InventorySlot reflectedSlot;
-    public event Action mainSlotTaped;
+    public event Action mainSlotTaped = delegate { };
 
     public InventorySlot ReflectedSlot
     {

@@ -216,7 +216,7 @@ public class RatioFixer : MonoBehaviour, IRatioFixer
         }
     }
 
-    public void Adjust(Vector3 value)
+    public void Adjust(ref Vector3 value)
     {
         value *= correctionMultiplier;
     }

@@ -230,8 +230,7 @@ public class SceneBuilder : MonoBehaviour
         shop.useHintClicked += soundsManager.ButtonPressed;
         shop.goToShopClicked += soundsManager.ButtonPressed;
         // Purchaser.productPurchasedSuccess is static, so this handler and the one added at the
-        // end of Start outlive the scene; each scene load adds another pair unless they are
-        // removed elsewhere.
+        // end of Start outlive the scene until the next scene's Purchaser.Initialize clears it.
         Purchaser.productPurchasedSuccess += (id, type) => { soundsManager.CoinPurchasingSuccess(); };
         locationsManager.onLocationSwitching += soundsManager.Walk;
 
@@ -298,7 +297,7 @@ public class SceneBuilder : MonoBehaviour
         shop.coinsPurchasingAttempt += OnCoinsPurchasingHandler;
         shop.useHintClicked += OnUseHintClickedHandler;
         // Static event: the subscription keeps this SceneBuilder reachable after its scene is
-        // unloaded, and each new scene adds a further handler.
+        // unloaded, until the next scene's Purchaser.Initialize clears the event.
         Purchaser.productPurchasedSuccess += OnCoinsPurchasingSuccess;
     }
 

@@ -233,7 +233,7 @@ public class ComponentTests
         var b = Box(Node("B"));
         b.offset = new Vector2(8, 4);
         a.Adjust(b, s);
-        Assert.Equal((new Vector2(50, 100), new Vector2(4, 8)), (b.size, b.offset));
+        Assert.Equal((new Vector2(50, 200), new Vector2(4, 8)), (b.size, b.offset));
         var pc = Add<PolygonCollider2D>(Node("P"));
         pc.SetPath(0, new[] { new Vector2(4, 8) });
         a.Adjust(pc, s);

@@ -312,6 +312,9 @@ public class LevelTests
         Play.TakeKey();
         BuyHint();
         Assert.Equal(1, A("TakeKeyStep"));
+        C<Hint>("KeyHint").SetStep(C<HintStep>("OpenDoorStep"));
+        Play.Wait(1);
+        Assert.Equal((1, 0f), (A("TakeKeyStep"), A("PointerCircle")));
         BuyHint();
         Assert.True(G("NoCoinsWindow").activeSelf);
         Assert.Equal(150, PlayerPrefs.GetInt("CoinsCurrentValue"));
@@ -337,10 +340,12 @@ public class LevelTests
     [Fact]
     public void FinishingALaterHintPrunesTheQueueAndEditorToolsWork()
     {
-        Play.Start(1);
+        Coins(100);
         var hints = Hints;
         C<Hint>("KeyHint").FinishHint();
         Assert.Empty(hints.Hints);
+        Assert.DoesNotContain("Error", Play.Printed(BuyHint));
+        Assert.False(hints.IsActive);
         hints.GatherAll();
         Assert.Equal("CodeHint,KeyHint", string.Join(",", hints.Hints.Select(h => h.name)));
         Assert.Equal("DefaultStep", hints.AllSteps[0].name);
