@@ -4,8 +4,6 @@ using TouchScript.Gestures;
 
  class BackButton : MoveButton {
 
-    public BackButton() : base() { }
-
     public static BackButton Instance { get; private set; }
 
     public override void Initialize(Action<Location> goTolocation, IRatioFixer ratioFixer, IAdjuster adjuster) {

@@ -63,7 +63,7 @@ public class Item : MonoBehaviour
 
         if (autoResize) {
 
-            var imageSize = new Vector2((float)sprite.GetAtlasSprite().width, (float)sprite.GetAtlasSprite().height);            
+            var imageSize = new Vector2(sprite.GetAtlasSprite().width, sprite.GetAtlasSprite().height);            
             mainSlotSize = SetSizeIntoFrame(imageSize, mainSlotBorders);
             spareSlotSize = SetSizeIntoFrame(imageSize, spareSlotBorders);
             presenterSize = SetSizeIntoFrame(imageSize, presenterBorders);
@@ -119,7 +119,7 @@ public class Item : MonoBehaviour
     [ContextMenu("SetSizeIntoNewFrame")]
     public void SetSizeIntoNewFrame()
     {
-        var imageSize  = new Vector2((float)GetComponent<UISprite>().GetAtlasSprite().width, (float)GetComponent<UISprite>().GetAtlasSprite().height);
+        var imageSize  = new Vector2(GetComponent<UISprite>().GetAtlasSprite().width, GetComponent<UISprite>().GetAtlasSprite().height);
         presenterSize = SetSizeIntoFrame(imageSize, newPresenterBorders);
         autoResize = false;
     }

@@ -2,7 +2,6 @@ using System;
 
 internal class LeftButton : MoveButton {
 
-    public LeftButton() : base() { }
     public static LeftButton Instance { get; private set; }
 
     public override void Initialize(Action<Location> goTolocation, IRatioFixer ratioFixer, IAdjuster adjuster) {

@@ -88,7 +88,7 @@ public class LevelLoader : MonoBehaviour
     {
 
         isLoading = true;
-        AsyncOperation async = SceneManager.LoadSceneAsync(tempIndex);
+        SceneManager.LoadSceneAsync(tempIndex);
     }
 
     /// <summary>

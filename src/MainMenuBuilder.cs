@@ -192,7 +192,7 @@ public class MainMenuBuilder : MonoBehaviour {
             levelLoader.onNewSceneLoading += advertiesmentManager.OnSceneUnloaded;
             advertiesmentManager.onInterstitialShownEvent += levelLoader.LoadSceneAsync; 
             lobby.cameraNumberPressed += (int sceneIndex) => {
-                levelLoader.LoadLevel(sceneIndex, 0f); ;
+                levelLoader.LoadLevel(sceneIndex, 0f);
             };
 
             lobby.backButtonPressed += () => {

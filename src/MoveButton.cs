@@ -20,8 +20,6 @@ public class MoveButton : MonoBehaviour {
     private bool isInitialized;
     private bool isActive;
 
-    public MoveButton() : base() { }
-
     public bool IsActive { get { return isActive; } }
 
     private void DeactivateCollider() {

@@ -4,7 +4,6 @@ using TouchScript.Gestures;
 
 class RightButton : MoveButton {
 
-    public RightButton() : base() { }
     public static RightButton Instance { get; private set; }
 
     public override void Initialize(Action<Location> goTolocation, IRatioFixer ratioFixer, IAdjuster adjuster) {
