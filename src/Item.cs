@@ -79,18 +79,18 @@ public class Item : MonoBehaviour
     /// </summary>
     public Vector2 SetSizeIntoFrame(Vector2 imageSize, Vector2 frameSize)
     {
-        var newAsp = frameSize.x / frameSize.y;
-        var aspOur = imageSize.x / imageSize.y;
+        var frameAspect = frameSize.x / frameSize.y;
+        var imageAspect = imageSize.x / imageSize.y;
         int x,y;
-        if(aspOur >= newAsp)
+        if(imageAspect >= frameAspect)
         {
             x = (int)frameSize.x;
-            y = (int)(x/aspOur);
+            y = (int)(x/imageAspect);
         }
         else
         {
             y = (int)frameSize.y;
-            x = (int)(y *aspOur);
+            x = (int)(y *imageAspect);
         }
         return new Vector2(x, y);
     }

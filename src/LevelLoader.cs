@@ -81,14 +81,14 @@ public class LevelLoader : MonoBehaviour
         LoadLevel(0, 2);
     }
 
-    private int tempIndex;
+    private int loadingLevelIndex;
 
     private bool isLoading = false;
     public void LoadSceneAsync()
     {
 
         isLoading = true;
-        SceneManager.LoadSceneAsync(tempIndex);
+        SceneManager.LoadSceneAsync(loadingLevelIndex);
     }
 
     /// <summary>
@@ -97,7 +97,7 @@ public class LevelLoader : MonoBehaviour
     /// </summary>
     private IEnumerator LoadAsyncWithDelay(int levelIndex , float loadTime)
     {
-        tempIndex = levelIndex;
+        loadingLevelIndex = levelIndex;
 
         float time = 0;
         while (time < loadTime)

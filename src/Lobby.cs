@@ -130,24 +130,24 @@ public class Lobby : MonoBehaviour
     {
         // Left moves content by +shift; borders are inverted, so rightBorder is the lower bound.
         // With shift 300 at x 1900, 2200 clamps to 2070.
-        float pos_normal = scrollPanel.transform.localPosition.x + shift;
-        if (pos_normal < rightBorder)
-            pos_normal = rightBorder;
-        else if (pos_normal > leftBorder)
-            pos_normal = leftBorder;
+        float targetX = scrollPanel.transform.localPosition.x + shift;
+        if (targetX < rightBorder)
+            targetX = rightBorder;
+        else if (targetX > leftBorder)
+            targetX = leftBorder;
         // Springs the panel to the target with strength 10 rather than jumping.
-        SpringPanel.Begin(scrollPanel.gameObject, new Vector3(pos_normal, 0f, 0f), 10f);
+        SpringPanel.Begin(scrollPanel.gameObject, new Vector3(targetX, 0f, 0f), 10f);
         leftButtonPressed();
     }
 
     private void RightButtonPressedHandler()
     {
-        float pos_normal = scrollPanel.transform.localPosition.x - shift;
-        if (pos_normal < rightBorder)
-            pos_normal = rightBorder;
-        else if (pos_normal > leftBorder)
-            pos_normal = leftBorder;
-        SpringPanel.Begin(scrollPanel.gameObject, new Vector3(pos_normal, 0f, 0f), 10f);
+        float targetX = scrollPanel.transform.localPosition.x - shift;
+        if (targetX < rightBorder)
+            targetX = rightBorder;
+        else if (targetX > leftBorder)
+            targetX = leftBorder;
+        SpringPanel.Begin(scrollPanel.gameObject, new Vector3(targetX, 0f, 0f), 10f);
         rightButtonPressed();
     }
 
