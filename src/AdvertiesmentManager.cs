@@ -101,7 +101,7 @@ public class AdvertiesmentManager : MonoBehaviour, IBannerAdListener, IInterstit
     {
     }
 
-    public void Initialize(string appoDealAppId, Func<bool> adsAllowed, Action<IEnumerator> coroutineExecuter, ILogger logger, bool isTest = false)
+    public void Initialize(string appodealAppId, Func<bool> adsAllowed, Action<IEnumerator> coroutineExecuter, ILogger logger, bool isTest = false)
     {
         if (isInitializedLocal) { return; }
         //  Initialize
@@ -127,7 +127,7 @@ public class AdvertiesmentManager : MonoBehaviour, IBannerAdListener, IInterstit
             Appodeal.setChildDirectedTreatment(false);
             Appodeal.muteVideosIfCallsMuted(true);
             Appodeal.setAutoCache(Appodeal.INTERSTITIAL | Appodeal.BANNER | Appodeal.BANNER_VIEW, true);
-            Appodeal.initialize(appoDealAppId, Appodeal.INTERSTITIAL | Appodeal.BANNER | Appodeal.BANNER_VIEW); // initialize Appodeal
+            Appodeal.initialize(appodealAppId, Appodeal.INTERSTITIAL | Appodeal.BANNER | Appodeal.BANNER_VIEW); // initialize Appodeal
 
             logger.PushMessage("Adv Line 180", LoggerMessageType.Normal);
             isInitialiazedGlobal = true;

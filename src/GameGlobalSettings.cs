@@ -19,7 +19,7 @@ public static class GameGlobalSettings
     /// </summary>
     public const float OriginalRatio = 16f / 9f;
 
-    public const string AppoDealAppId = "<appodeal-app-key>";
+    public const string AppodealAppId = "<appodeal-app-key>";
 
     public const string RemoveAdsID = "remove_ads";
 

@@ -142,7 +142,7 @@ public class MainMenuBuilder : MonoBehaviour {
 
         try {
             advertiesmentManager.Initialize(
-                GameGlobalSettings.AppoDealAppId,
+                GameGlobalSettings.AppodealAppId,
                 IsAdsAllowed,
                 execute,
                 logger,

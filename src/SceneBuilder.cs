@@ -88,7 +88,7 @@ public class SceneBuilder : MonoBehaviour
 
         try {
             advertiesmentManager.Initialize(
-                GameGlobalSettings.AppoDealAppId,
+                GameGlobalSettings.AppodealAppId,
                 IsAdsAllowed,
                 executer,
                 logger,
